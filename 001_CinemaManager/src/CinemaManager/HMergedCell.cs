@@ -1,0 +1,80 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace CinemaManager
+{
+   public class HMergedCell : DataGridViewTextBoxCell 
+   {
+      private int m_nLeftColumn = 0;
+	  public int LeftColumn
+	  {
+		  get {return m_nLeftColumn;}
+		  set {m_nLeftColumn = value;}
+	  }
+      private int m_nRightColumn = 0;
+	  public int RightColumn
+	  {
+		  get {return m_nRightColumn;}
+		  set {m_nRightColumn = value;}
+	  }
+
+	  public HMergedCell() 
+	  {
+		  
+	  }
+	  
+	   protected override void Paint(Graphics graphics, Rectangle clipBounds,
+		   Rectangle cellBounds, int rowIndex, DataGridViewElementStates cellState, object value, 
+           object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
+	  {
+          try
+          {
+              int nOffset = this.ColumnIndex - m_nLeftColumn;
+
+              Pen WhitePen = new Pen(Brushes.Black);
+
+              graphics.FillRectangle(new System.Drawing.SolidBrush((cellState & DataGridViewElementStates.Selected) != 0 ? SystemColors.Highlight : ColorTranslator.FromHtml("#404040")), cellBounds);
+              graphics.DrawLine(new Pen(new System.Drawing.SolidBrush(SystemColors.ControlDark)),
+                  cellBounds.Left, cellBounds.Bottom - 1, cellBounds.Right, cellBounds.Bottom - 1);
+              if (this.ColumnIndex == m_nRightColumn)
+                  graphics.DrawLine(new Pen(new System.Drawing.SolidBrush(SystemColors.ControlDark)),
+                      cellBounds.Right - 1, cellBounds.Top, cellBounds.Right - 1, cellBounds.Bottom);
+
+              RectangleF rc = RectangleF.Empty;
+
+              StringFormat sf = new StringFormat();
+              sf.Alignment = StringAlignment.Center;
+              sf.LineAlignment = StringAlignment.Center;
+              sf.Trimming = StringTrimming.EllipsisCharacter;
+
+
+
+              int nWidth = 0;
+
+              for (int i = m_nLeftColumn; i <= m_nRightColumn; i++)
+
+                  nWidth = nWidth + this.OwningRow.Cells[i].Size.Width;
+
+              int nSumWidth = 0;
+
+              for (int i = m_nLeftColumn; i < this.ColumnIndex; i++) nSumWidth = nSumWidth + this.OwningRow.Cells[i].Size.Width;
+
+              if (this.OwningRow.Cells[m_nLeftColumn].Value != null)
+              {
+                  string cellText = this.OwningRow.Cells[m_nLeftColumn].Value.ToString();
+
+                  rc = new RectangleF(cellBounds.Left - nSumWidth, cellBounds.Top, nWidth, cellBounds.Height);
+
+                  graphics.DrawString(cellText, this.DataGridView.DefaultCellStyle.Font, Brushes.White, rc, sf);
+              }
+
+          }
+          catch (Exception err)
+          {
+              string e = string.Format("Exception: {0} \n\nStack: {1}", err.Message, err.StackTrace);
+              FileLogger.Error(null, e);
+          }
+      }
+   }
+}
