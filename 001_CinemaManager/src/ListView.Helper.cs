@@ -127,33 +127,33 @@ public class ListViewHelper
 	{
 		ListViewExtendedStyles styles;
 		// Read the extended ListView styles for the control
-		styles = (ListViewExtendedStyles) SendMessage(control.Handle, Win32.LVM_GETEXTENDEDLISTVIEWSTYLE, 0, 0);
+		styles = (ListViewExtendedStyles) SendMessage(control.Handle, (int)ListViewMessages.GetExtendedStyle, 0, 0);
 		// Adds the new style to the existing styles
 		styles |= exStyle;
 		// Write the extended ListView styles for the control
-		SendMessage(control.Handle, Win32.LVM_SETEXTENDEDLISTVIEWSTYLE, 0, (int)styles);
+		SendMessage(control.Handle, (int)ListViewMessages.SetExtendedStyle, 0, (int)styles);
 	}
 
 	public static void EnableDoubleBuffer(Control control)
 	{
         ListViewExtendedStyles styles;
         // Read the extended ListView styles for the control
-        styles = (ListViewExtendedStyles)SendMessage(control.Handle, Win32.LVM_GETEXTENDEDLISTVIEWSTYLE, 0, 0);
+        styles = (ListViewExtendedStyles)SendMessage(control.Handle, (int)ListViewMessages.GetExtendedStyle, 0, 0);
         // Adds the new style to the existing styles
         styles |= ListViewExtendedStyles.DoubleBuffer | ListViewExtendedStyles.BorderSelect;
         // Write the extended ListView styles for the control
-        SendMessage(control.Handle, Win32.LVM_SETEXTENDEDLISTVIEWSTYLE, 0, (int)styles);
+        SendMessage(control.Handle, (int)ListViewMessages.SetExtendedStyle, 0, (int)styles);
     }
 
     public static void DisableDoubleBuffer(Control control)
     {
         ListViewExtendedStyles styles;
         // Read the extended ListView styles for the control
-        styles = (ListViewExtendedStyles)SendMessage(control.Handle, Win32.LVM_GETEXTENDEDLISTVIEWSTYLE, 0, 0);
+        styles = (ListViewExtendedStyles)SendMessage(control.Handle, (int)ListViewMessages.GetExtendedStyle, 0, 0);
         // Removes the double buffer styles from the existing styles
         styles -= styles & ListViewExtendedStyles.DoubleBuffer;
         styles -= styles & ListViewExtendedStyles.BorderSelect;
         // Write the extended ListView styles for the control
-        SendMessage(control.Handle, Win32.LVM_SETEXTENDEDLISTVIEWSTYLE, 0, (int)styles);
+        SendMessage(control.Handle, (int)ListViewMessages.SetExtendedStyle, 0, (int)styles);
     }
 }

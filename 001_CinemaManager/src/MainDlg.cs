@@ -138,12 +138,12 @@ namespace CinemaManager
                                 continue;       // Don't save the miscellaneous column
 
                             jaColumns.Add(culumn.GetJson());
-                            sw.WriteLine(culumn.GetJson().ToString().Replace( "\r\n", ""));
+                            sw.WriteLine(culumn.GetJson().ToString(Formatting.None));
                         }
                         sw.WriteLine("## Macros ##");
                         foreach (KeyValuePair<String, MacroInfo> kvp in _macros)
                         {
-                            sw.WriteLine(kvp.Value.GetJson().ToString().Replace("\r\n", ""));
+                            sw.WriteLine(kvp.Value.GetJson().ToString(Formatting.None));
                         }
                     }
                 }
@@ -166,10 +166,10 @@ namespace CinemaManager
 
         private DataGridViewColumn GetColumnByName(String columnName)
         {
-            DataGridViewColumn dgvColumn = dataGridView1.Columns[columnName];
+            DataGridViewColumn dgvColumn = dataGridView1.Columns[columnName.ToLower()];   // AddColumn names the columns in lower case
 
             if (dgvColumn == null)
-                dgvColumn = dataGridView1.Columns["Miscellaneous"];  // always returns a valid column
+                dgvColumn = dataGridView1.Columns["miscellaneous"];  // always returns a valid column
 
             return dgvColumn;
         }
@@ -469,6 +469,7 @@ namespace CinemaManager
                 dataGridView1.Columns[i].Width = width;
             }
 
+            if (IsHandleCreated)    // under Mono the form is auto-scaled before its handle exists
             this.BeginInvoke((MethodInvoker)delegate
             {
                 dataGridView1.Refresh();
@@ -1411,6 +1412,7 @@ namespace CinemaManager
 
         private void openLogsFolderToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            System.Diagnostics.Process.Start(Constants.LOGS_DIRECTORY);
         }
     }
 }

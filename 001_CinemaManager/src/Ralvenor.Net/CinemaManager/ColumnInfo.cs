@@ -56,7 +56,7 @@ namespace CinemaManager
             obj.Add("name", new JValue(HeaderText));
             obj.Add("column_color", new JValue(Color.ToArgb()));
             obj.Add("color_duration", new JValue(ColorDuration));
-            obj.Add("background_state", new JValue(BackgroundState));
+            obj.Add("background_state", new JValue(BackgroundState.ToString().ToLower()));
             obj.Add("acknowledgement_required", new JValue(AcknowledgementRequired));
             obj.Add("sound", new JValue(Sound));
             obj.Add("sound_duration", new JValue(SoundDuration));
