@@ -363,14 +363,14 @@ namespace CinemaManager
             String[] parts = text.Split('_');
             if (parts.Length == 1)
             {
-                dataGridView1.Rows[0].Cells[columnIndex] = new HMergedCell();
+                SetCell(0, columnIndex, new HMergedCell());
                 HMergedCell cell = (HMergedCell)dataGridView1.Rows[0].Cells[columnIndex];
                 cell.Value = "";
                 SetText(text, 1, columnIndex);
             }
             else
             {
-                dataGridView1.Rows[0].Cells[columnIndex] = new HMergedCell();
+                SetCell(0, columnIndex, new HMergedCell());
                 HMergedCell cell = (HMergedCell)dataGridView1.Rows[0].Cells[columnIndex];
                 cell.Value = parts[0];
                 SetText(parts[0], 0, columnIndex);
@@ -423,7 +423,7 @@ namespace CinemaManager
             {
                 if (!(dataGridView1.Rows[row].Cells[col] is FlashUpdateCell))
                 {
-                    dataGridView1.Rows[row].Cells[col] = new FlashUpdateCell();
+                    SetCell(row, col, new FlashUpdateCell());
                 }
                 FlashUpdateCell fuc = (FlashUpdateCell)dataGridView1.Rows[row].Cells[col];
                 if (col - 1 < this._columns.Count)
@@ -436,7 +436,7 @@ namespace CinemaManager
             {
                 if (row < 2)
                 {
-                    dataGridView1.Rows[row].Cells[col] = new DataGridViewTextBoxCell();
+                    SetCell(row, col, new DataGridViewTextBoxCell());
                 }
                 dataGridView1.Rows[row].Cells[col].Value = text;
             }
@@ -448,6 +448,15 @@ namespace CinemaManager
                 CalculateColumnSizes();
             }
             FileLogger.Debug("text", text + " [" + row + ", " + col + "]  " + this.dataGridView1.Rows[row].Cells[col].GetType());
+        }
+
+        // Windows replaces the cell; Mono inserts it before the old one, which is removed here
+        private void SetCell(int row, int col, DataGridViewCell cell)
+        {
+            DataGridViewCellCollection cells = dataGridView1.Rows[row].Cells;
+            cells[col] = cell;
+            if (cells.Count > dataGridView1.Columns.Count)
+                cells.RemoveAt(col + 1);
         }
 
         private void CalculateColumnSizes()
@@ -1412,7 +1421,8 @@ namespace CinemaManager
 
         private void openLogsFolderToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start(Constants.LOGS_DIRECTORY);
+            // Mono's shell execute opens executables only: the folder goes to the desktop's opener
+            System.Diagnostics.Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "explorer.exe", "\"" + Constants.LOGS_DIRECTORY + "\"");
         }
     }
 }
