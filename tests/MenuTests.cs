@@ -49,11 +49,15 @@ public class MenuTests
             DeviceTests.Connect(host, app, A, "Auditorium 1|10.0.0.49");
             app.Menu("Edit", "Edit Columns");
             DlgColumns dialog = app.Dialog<DlgColumns>();
-            app.Ui(() =>
+            string[] properties = app.Ui(() =>
             {
                 App.Controls(dialog).OfType<Button>().First(b => b.Text == "Add").PerformClick();
-                ((ColumnInfo)App.Controls(dialog).OfType<PropertyGrid>().Single().SelectedObject).HeaderText = "Door";
+                PropertyGrid grid = App.Controls(dialog).OfType<PropertyGrid>().Single();
+                ((ColumnInfo)grid.SelectedObject).HeaderText = "Door";
+                GridItem root = grid.SelectedGridItem.Parent.Parent;
+                return root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Select(g => g.Label).ToArray();
             });
+            Assert.Contains("Sound", properties);
             app.Answer("Edit Columns", "OK");
             Assert.Equal(A, (string)Newtonsoft.Json.Linq.JObject.Parse(host.Received("get_commands", A))["dest"]);
             Func<string[]> headers = () => app.Ui(() => app.Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText).ToArray());

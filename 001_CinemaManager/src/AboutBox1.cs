@@ -25,6 +25,9 @@ namespace CinemaManager
             labelVersion.SetBounds(12, 42, 270, 13);
             buttonOk.SetBounds(207, 72, 75, 23);
 
+            labelProduct.AutoSize = true;
+            labelVersion.AutoSize = true;
+
             ClientSize = new Size(294, 107);
             Controls.AddRange(new Control[] { labelProduct, labelVersion, buttonOk });
             FormBorderStyle = FormBorderStyle.FixedDialog;

@@ -108,21 +108,22 @@ namespace CinemaManager
             get { return _colorDuration; }
         }
 
-        [CategoryAttribute("Sound"), Editor(typeof(SelectFileEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        // not "Sound": Mono's PropertyGrid hides a category named like one of its properties
+        [CategoryAttribute("Sounds"), Editor(typeof(SelectFileEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string Sound
         {
             get { return _sound; }
             set { _sound = value; }
         }
 
-        [CategoryAttribute("Sound")]
+        [CategoryAttribute("Sounds")]
         public int SoundDuration
         {
             get { return _soundDuration; }
             set { _soundDuration = value; }
         }
 
-        [CategoryAttribute("Sound")]
+        [CategoryAttribute("Sounds")]
         public bool LoopSound
         {
             get { return _loopSound; }
