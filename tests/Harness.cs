@@ -71,13 +71,16 @@ public sealed class App : IDisposable
 
         // Mono posts every BackgroundWorker's progress and completion to a control of the first thread that makes a
         // WindowsFormsSynchronizationContext: that thread is this one, which keeps taking them, not a program's thread
+        ManualResetEvent made = new ManualResetEvent(false);
         Thread posts = new Thread(() =>
         {
             new WindowsFormsSynchronizationContext();
+            made.Set();
             Application.Run();
         }) { IsBackground = true };
         posts.SetApartmentState(ApartmentState.STA);
         posts.Start();
+        made.WaitOne();
         return home;
     }
 
@@ -170,10 +173,10 @@ public sealed class App : IDisposable
     }
 
     // calls one of MainDlg's event handlers on the program's thread, without waiting: it may open a dialog
-    public IAsyncResult Handler(string name, params object[] args)
+    public void Handler(string name, params object[] args)
     {
         MethodInfo handler = typeof(MainDlg).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
-        return Dlg.BeginInvoke((Action)(() => handler.Invoke(Dlg, args)));
+        Dlg.BeginInvoke((Action)(() => handler.Invoke(Dlg, args)));
     }
 
     // clicks a menu item of the main menu, given by its path of texts, without waiting
