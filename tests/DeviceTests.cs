@@ -19,6 +19,13 @@ public class DeviceTests
         return new JObject { { "command", command }, { "source", source }, { "value", value } }.ToString(Formatting.None);
     }
 
+    // waits for the program's session, then connects Auditorium 1 (A) and returns its row
+    public static int ConnectFirst(Host host, App app)
+    {
+        host.Received("get_clients");
+        return Connect(host, app, A, "Auditorium 1|10.0.0.49");
+    }
+
     // connects the device and waits for its row
     public static int Connect(Host host, App app, string serialNumber, string info)
     {
@@ -50,6 +57,13 @@ public class DeviceTests
         Rectangle cell = app.Ui(() => app.Grid.GetCellDisplayRectangle(column, row, false));
         app.Handler("dataGridView1_MouseClick", app.Grid, new MouseEventArgs(MouseButtons.Right, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0));
         return app.Ui(() => app.Field<ContextMenuStrip>("contextMenuStrip2").Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+    }
+
+    static void RanMacro(Host host, string macro)
+    {
+        JObject sent = JObject.Parse(host.Received("run_macro"));
+        Assert.Equal(A, (string)sent["dest"]);
+        Assert.Equal(macro, (string)sent["value"]);
     }
 
     public static void ChooseFromMenu(App app, string text)
@@ -102,8 +116,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            ConnectFirst(host, app);
             Connect(host, app, B, "Auditorium 2|10.0.0.50");
             Assert.Equal(new object[] { B, A }, app.Ui(() => app.Grid.Rows.Cast<DataGridViewRow>().Skip(2).Select(r => r.Tag).ToArray()));
             Assert.Equal("Auditorium 1", Value(app, A, "name"));
@@ -120,8 +133,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App())
         {
-            host.Received("get_clients");
-            Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            ConnectFirst(host, app);
             App.Until(() => "Connected".Equals(Value(app, A, "miscellaneous")));
         }
     }
@@ -132,8 +144,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             app.Ui(() => app.Grid.Rows[row].Selected = true);
             host.Send(Message("update", A, "Status=Online;Projector_Lamp=On;Other=x"));
             App.Until(() => "x".Equals(Value(app, A, "miscellaneous")));
@@ -157,8 +168,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             App.Until(() => "Connected".Equals(Value(app, A, "status")));
             host.Send(Message("disconnected", A, ""));
             App.Until(() => "".Equals(Value(app, A, "status")));
@@ -172,16 +182,13 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             host.Send(Message("macro_names", A, "Show Start,Lamp Off,Intermission"));
             App.Until(() => MainDlg._macros.ContainsKey("Intermission"));
             Assert.Equal(new[] { "Auditorium 1", "", "Show Start", "Intermission" }, RightClick(app, row, 0));
             ChooseFromMenu(app, "Intermission");
             app.Answer("Confirm macro execution", "Yes");
-            JObject sent = JObject.Parse(host.Received("run_macro"));
-            Assert.Equal(A, (string)sent["dest"]);
-            Assert.Equal("Intermission", (string)sent["value"]);
+            RanMacro(host, "Intermission");
         }
     }
 
@@ -191,17 +198,14 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             int column = app.Ui(() => app.Grid.Columns["lights"].Index);
             Assert.Equal("Lights On", Value(app, A, "lights"));
             app.Handler("dataGridView1_CellClick", app.Grid, new DataGridViewCellEventArgs(column, row));
             app.Answer("Confirm macro execution", "No");
             app.Handler("dataGridView1_CellClick", app.Grid, new DataGridViewCellEventArgs(column, row));
             app.Answer("Confirm macro execution", "Yes");
-            JObject sent = JObject.Parse(host.Received("run_macro"));
-            Assert.Equal(A, (string)sent["dest"]);
-            Assert.Equal("Lights On", (string)sent["value"]);
+            RanMacro(host, "Lights On");
         }
     }
 
@@ -211,8 +215,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             host.Send(Message("update", A, "Projector_Lamp=Off"));
             App.Until(() => "Off".Equals(Value(app, A, "projector_lamp")));
             Assert.Contains("Acknowledge", RightClick(app, row, app.Ui(() => app.Grid.Columns["projector_lamp"].Index)));
@@ -229,8 +232,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App())
         {
-            host.Received("get_clients");
-            int rowA = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int rowA = ConnectFirst(host, app);
             int rowB = Connect(host, app, B, "Auditorium 2|10.0.0.50");
             Rectangle from = app.Ui(() => app.Grid.GetRowDisplayRectangle(rowB, false));
             Point onto = app.Ui(() => app.Grid.PointToScreen(app.Grid.GetRowDisplayRectangle(rowA, false).Location + new Size(5, 5)));
@@ -249,8 +251,7 @@ public class DeviceTests
         using (Host host = new Host())
         using (App app = new App())
         {
-            host.Received("get_clients");
-            int row = Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = ConnectFirst(host, app);
             File.WriteAllText(Path.Combine(Constants.LOGS_DIRECTORY, A + ".txt"), DateTime.Now.AddHours(-2) + ", Door=Open\n" + DateTime.Now.AddMinutes(-1) + ", Door=Closed\n");
             app.Ui(() => app.Grid.Rows[row].Selected = true);
             app.Handler("dataGridView1_MouseUp", app.Grid, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));

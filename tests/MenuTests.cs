@@ -20,8 +20,7 @@ public class MenuTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            int row = DeviceTests.Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            int row = DeviceTests.ConnectFirst(host, app);
             host.Send(DeviceTests.Message("macro_names", A, "Show Start,Lamp Off,Intermission"));
             App.Until(() => MainDlg._macros.ContainsKey("Intermission"));
             app.Menu("Edit", "Select Visible Macros");
@@ -45,8 +44,7 @@ public class MenuTests
         using (Host host = new Host())
         using (App app = new App(StartTests.Settings))
         {
-            host.Received("get_clients");
-            DeviceTests.Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            DeviceTests.ConnectFirst(host, app);
             app.Menu("Edit", "Edit Columns");
             DlgColumns dialog = app.Dialog<DlgColumns>();
             string[] properties = app.Ui(() =>
@@ -87,8 +85,7 @@ public class MenuTests
         using (Host host = new Host())
         using (App app = new App())
         {
-            host.Received("get_clients");
-            DeviceTests.Connect(host, app, A, "Auditorium 1|10.0.0.49");
+            DeviceTests.ConnectFirst(host, app);
             app.Menu("File", "Publish Configuration");
             app.Answer("Configuration Uploaded", "OK");
             Assert.Equal(File.ReadAllText(Path.Combine(Constants.USER_DIRECTORY, "configuration.json")),

@@ -40,8 +40,7 @@ public class StartTests
             using (App first = new App(Settings))
             {
                 File.Delete(file);   // what the next start reads is what this one saves
-                host.Received("get_clients");
-                DeviceTests.Connect(host, first, "001C2D000001", "Auditorium 1|10.0.0.49");
+                DeviceTests.ConnectFirst(host, first);
                 DeviceTests.Connect(host, first, "001C2D000002", "Auditorium 2|10.0.0.50");
                 App.Until(() => File.Exists(file) && File.ReadAllText(file).Contains("001C2D000001,Auditorium 1"));
             }
