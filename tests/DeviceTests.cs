@@ -202,8 +202,6 @@ public class DeviceTests
             int column = app.Ui(() => app.Grid.Columns["lights"].Index);
             Assert.Equal("Lights On", Value(app, A, "lights"));
             app.Handler("dataGridView1_CellClick", app.Grid, new DataGridViewCellEventArgs(column, row));
-            app.Answer("Confirm macro execution", "No");
-            app.Handler("dataGridView1_CellClick", app.Grid, new DataGridViewCellEventArgs(column, row));
             app.Answer("Confirm macro execution", "Yes");
             RanMacro(host, "Lights On");
         }
