@@ -26,10 +26,13 @@ public class DeviceTests
         return Connect(host, app, A, "Auditorium 1|10.0.0.49");
     }
 
-    // connects the device and waits for its row
+    // connects the device and waits for its row and for the settings its connection saves: the program takes the
+    // host's messages in turn, and a next id is answered with get_clients only once the connection is handled
     public static int Connect(Host host, App app, string serialNumber, string info)
     {
         host.Send(Message("connect", serialNumber, info));
+        host.Send(Message("id", "", "saved"));
+        host.Received("get_clients");
         int row = -1;
         App.Until(() => (row = RowOf(app, serialNumber)) >= 2);
         return row;

@@ -42,7 +42,7 @@ public class StartTests
                 File.Delete(file);   // what the next start reads is what this one saves
                 DeviceTests.ConnectFirst(host, first);
                 DeviceTests.Connect(host, first, "001C2D000002", "Auditorium 2|10.0.0.50");
-                App.Until(() => File.Exists(file) && File.ReadAllText(file).Contains("001C2D000001,Auditorium 1"));
+                Assert.Contains("001C2D000002,Auditorium 2\n001C2D000001,Auditorium 1\n", File.ReadAllText(file));
             }
             using (App next = new App(null))
             {
