@@ -69,6 +69,10 @@ public sealed class App : IDisposable
         UseConfig("debug", home);
         FileLogger.Info(null, "Testing");   // FileLogger keeps the logLocation and logFileSize it reads first
 
+        // no X input method: with the forms of several program threads in one process, Mono's XFilterEvent call for
+        // the input method crashed the whole test process now and then (SIGSEGV); the tests type nothing
+        Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
+
         // Mono posts every BackgroundWorker's progress and completion to a control of the first thread that makes a
         // WindowsFormsSynchronizationContext: that thread is this one, which keeps taking them, not a program's thread
         ManualResetEvent made = new ManualResetEvent(false);
