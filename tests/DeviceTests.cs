@@ -241,8 +241,9 @@ public class DeviceTests
             DataObject row = app.Ui(() => new DataObject(app.Grid.Rows[rowB]));
             app.Handler("dataGridView1_DragDrop", app.Grid, new DragEventArgs(row, 0, onto.X, onto.Y, DragDropEffects.Move, DragDropEffects.Move));
             Assert.Equal(B + "," + A, (string)JObject.Parse(host.Received("save_order"))["value"]);
+            app.Ui(() => { });   // the drop, which saves the settings after sending save_order, is handled
             Assert.Equal(new[] { B, A }, app.Field<System.Collections.Generic.List<string>>("_deviceOrder"));
-            App.Until(() => File.ReadAllText(Path.Combine(Constants.USER_DIRECTORY, "Settings.txt")).Contains(B + ",Auditorium 2\n" + A));
+            Assert.Contains(B + ",Auditorium 2\n" + A, File.ReadAllText(Path.Combine(Constants.USER_DIRECTORY, "Settings.txt")));
         }
     }
 

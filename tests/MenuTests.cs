@@ -23,7 +23,7 @@ public class MenuTests
             int row = DeviceTests.ConnectFirst(host, app);
             host.Send(DeviceTests.Message("macro_names", A, "Show Start,Lamp Off,Intermission"));
             App.Until(() => MainDlg._macros.ContainsKey("Intermission"));
-            app.Menu("Edit", "Select Visible Macros");
+            IAsyncResult select = app.Menu("Edit", "Select Visible Macros");
             dlgFilterMacros dialog = app.Dialog<dlgFilterMacros>();
             app.Ui(() =>
             {
@@ -33,7 +33,8 @@ public class MenuTests
                 list.SetItemChecked(index("Lamp Off"), true);
             });
             app.Answer("Select Visible Macros", "OK");
-            App.Until(() => File.ReadAllText(SettingsFile).Contains("{\"name\":\"Show Start\",\"visible\":false}"));
+            app.Dlg.EndInvoke(select);   // the menu item, which saves the settings once the dialog closes, is handled
+            Assert.Contains("{\"name\":\"Show Start\",\"visible\":false}", File.ReadAllText(SettingsFile));
             Assert.Equal(new[] { "Auditorium 1", "", "Lamp Off", "Intermission" }, DeviceTests.RightClick(app, row, 0));
         }
     }
