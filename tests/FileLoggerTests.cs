@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Xunit;
@@ -28,6 +29,28 @@ public class FileLoggerTests
         finally
         {
             App.UseConfig("debug");
+        }
+    }
+
+    [Fact]
+    public void TheProgramStillLogsWhenTheFileSizeSettingIsNoNumber()
+    {
+        string bin = Path.GetDirectoryName(typeof(AppConfig).Assembly.Location);
+        string folder = Directory.CreateDirectory(Path.Combine(App.Home, "sized")).FullName, logs = Path.Combine(folder, "Logs");
+        foreach (string file in new[] { "EventManager.exe", "FileLogger.dll", "Newtonsoft.Json.dll" })
+            File.Copy(Path.Combine(bin, file), Path.Combine(folder, file), true);
+        File.WriteAllText(Path.Combine(folder, "eventmanager.config"), File.ReadAllText(Path.Combine(bin, "eventmanager.config"))
+            .Replace(@"C:\EVRARIA\EventManager\Logs", logs).Replace("\"1024\"", "\"1 MB\""));
+        using (Process program = Process.Start(new ProcessStartInfo("mono", "EventManager.exe") { WorkingDirectory = folder, UseShellExecute = false }))
+        {
+            try
+            {
+                App.Until(() => File.Exists(Path.Combine(logs, "EventManager.log")) && File.ReadAllText(Path.Combine(logs, "EventManager.log")).Contains("Starting Event Manager"));
+            }
+            finally
+            {
+                program.Kill();
+            }
         }
     }
 

@@ -26,8 +26,8 @@ public class FileLogger
 
     private static object filelock = new object();
     private static string LOG_LOCATION = @"C:\EVRARIA\EventManager\Logs";
-    private static string APP_NAME;
-    private static int FILE_SIZE;
+    private static string APP_NAME = "EventManager";
+    private static int FILE_SIZE = 1024 * 1024;     // logFileSize's default, in bytes
     private static string SPACES = new string(' ', 34);
     private static List<string> _fileNames = new List<string>();
 
@@ -64,11 +64,12 @@ public class FileLogger
                 APP_NAME = Assembly.GetEntryAssembly().GetName().Name;
             }
 
-            Start();
         }
         catch (Exception)
         {
         }
+
+        Start();    // a setting that cannot be read leaves its default, and the messages are still written
     }
 
     private static void UncaughtExceptionHandler(object sender, UnhandledExceptionEventArgs args)
