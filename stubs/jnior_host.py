@@ -7,7 +7,7 @@ FTP on 127.0.0.1:21 (Debian's python3-pyftpdlib): writable, rooted at the folder
 (a new temporary folder if none), which holds flash/www/events.
 Usage: /usr/bin/python3 stubs/jnior_host.py [ftp-root]   (as root: ports 80 and 21)
 """
-import base64, hashlib, json, os, re, socket, sys, tempfile, threading, time, uuid
+import base64, hashlib, json, os, re, socket, sys, tempfile, threading, uuid
 from pyftpdlib.authorizers import DummyAuthorizer
 from pyftpdlib.handlers import FTPHandler
 from pyftpdlib.servers import FTPServer
@@ -52,7 +52,6 @@ def serve(conn):
         accept = base64.b64encode(hashlib.sha1(key + b"258EAFA5-E914-47DA-95CA-C5AB0DC85B11").digest())
         conn.sendall(b"HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\n"
                      b"Sec-WebSocket-Accept: " + accept + b"\r\n\r\n")
-        time.sleep(1)  # the program reads the response headers before it reads frames
         programs.append(conn)
         send_frame(conn, json.dumps({"command": "id", "source": "", "value": uuid.uuid4().hex[:8]}))
         while True:

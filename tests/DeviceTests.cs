@@ -207,6 +207,12 @@ public class DeviceTests
             app.Handler("dataGridView1_CellClick", app.Grid, new DataGridViewCellEventArgs(column, row));
             app.Answer("Confirm macro execution", "Yes");
             RanMacro(host, "Lights On");
+
+            host.Send(Message("disconnected", A, ""));
+            host.Send(Message("id", "", "handled"));
+            host.Received("get_clients");
+            MethodInfo click = typeof(MainDlg).GetMethod("dataGridView1_CellClick", BindingFlags.Instance | BindingFlags.NonPublic);
+            app.Ui(() => click.Invoke(app.Dlg, new object[] { app.Grid, new DataGridViewCellEventArgs(column, row) }));   // nothing to run
         }
     }
 
@@ -244,6 +250,15 @@ public class DeviceTests
             app.Ui(() => { });   // the drop, which saves the settings after sending save_order, is handled
             Assert.Equal(new[] { B, A }, app.Field<System.Collections.Generic.List<string>>("_deviceOrder"));
             Assert.Contains(B + ",Auditorium 2\n" + A, File.ReadAllText(Path.Combine(Constants.USER_DIRECTORY, "Settings.txt")));
+
+            Rectangle header = app.Ui(() => app.Grid.GetRowDisplayRectangle(1, false));   // the column names stay on top
+            app.Handler("dataGridView1_MouseDown", app.Grid, new MouseEventArgs(MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0));
+            row = app.Ui(() => new DataObject(app.Grid.Rows[1]));
+            onto = app.Ui(() => app.Grid.PointToScreen(app.Grid.GetRowDisplayRectangle(3, false).Location + new Size(5, 5)));
+            app.Handler("dataGridView1_DragDrop", app.Grid, new DragEventArgs(row, 0, onto.X, onto.Y, DragDropEffects.Move, DragDropEffects.Move));
+            app.Ui(() => { });
+            Assert.Equal(new[] { B, A }, app.Field<System.Collections.Generic.List<string>>("_deviceOrder"));
+            Assert.Equal(new object[] { null, null, B, A }, app.Ui(() => app.Grid.Rows.Cast<DataGridViewRow>().Select(r => r.Tag).ToArray()));
         }
     }
 

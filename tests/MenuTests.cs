@@ -61,6 +61,7 @@ public class MenuTests
             Assert.Equal(A, (string)Newtonsoft.Json.Linq.JObject.Parse(host.Received("get_commands", A))["dest"]);
             Func<string[]> headers = () => app.Ui(() => app.Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText).ToArray());
             Assert.Equal(new[] { "Name", "Status", "Projector_Lamp", "Lights", "Door", "Miscellaneous" }, headers());
+            Assert.IsType<DataGridViewButtonColumn>(app.Ui(() => app.Grid.Columns["lights"]));
             string saved = File.ReadAllText(SettingsFile);
             Assert.Contains("{\"name\":\"Door\",", saved);
 

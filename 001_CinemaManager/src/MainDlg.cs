@@ -329,12 +329,21 @@ namespace CinemaManager
             if (miscellaneousColumn != null)
             {
                 // Insert the new column before the miscellaneous column.
-                DataGridViewTextBoxColumn newColumn = new DataGridViewTextBoxColumn();
+                DataGridViewColumn newColumn = String.IsNullOrEmpty(columnInfo.MacroName) ? (DataGridViewColumn)new DataGridViewTextBoxColumn() : new DataGridViewButtonColumn();
                 newColumn.Name = columnInfo.HeaderText.ToLower();
                 newColumn.HeaderText = columnInfo.HeaderText;
                 newColumn.Tag = columnInfo;
+                if (newColumn.CellTemplate.GetType() == typeof(DataGridViewButtonCell))
+                {
+                    ((DataGridViewButtonCell)newColumn.CellTemplate).Style.BackColor = columnInfo.Color;
+                    ((DataGridViewButtonCell)newColumn.CellTemplate).Style.ForeColor = columnInfo.Color;
+                }
                 columnIndex = miscellaneousColumn.Index;
                 dataGridView1.Columns.Insert(columnIndex, newColumn);
+                for (int row = 2; row < dataGridView1.Rows.Count && newColumn is DataGridViewButtonColumn; row++)
+                {
+                    SetText(columnInfo.MacroName, row, columnIndex);    // the devices' buttons, as AddAuditorium labels them
+                }
             }
             else
             {
@@ -417,6 +426,7 @@ namespace CinemaManager
             FileLogger.Debug("text", text + " [" + row + ", " + col + "]  " + this.dataGridView1.Columns[col].CellType.GetType());
 
             SizeF ts = g.MeasureString(text, this.dataGridView1.DefaultCellStyle.Font);
+            g.Dispose();
             double width = ts.Width + 40;
 
             if (row >= 2 && col > 0 && this.dataGridView1.Columns[col].GetType() == typeof(DataGridViewTextBoxColumn))
@@ -434,7 +444,7 @@ namespace CinemaManager
             }
             else
             {
-                if (row < 2)
+                if (row < 2 && !(dataGridView1.Rows[row].Cells[col] is HMergedCell))
                 {
                     SetCell(row, col, new DataGridViewTextBoxCell());
                 }
@@ -798,7 +808,7 @@ namespace CinemaManager
             rowIndexOfItemUnderMouseToDrop = dataGridView1.HitTest(clientPoint.X, clientPoint.Y).RowIndex;
 
             // If the drag operation was a move then remove and insert the row.
-            if (rowIndexOfItemUnderMouseToDrop >= 2 && e.Effect == DragDropEffects.Move)
+            if (rowIndexOfItemUnderMouseToDrop >= 2 && rowIndexFromMouseDown >= 2 && e.Effect == DragDropEffects.Move)
             {
                 DataGridViewRow rowToMove = e.Data.GetData(typeof(DataGridViewRow)) as DataGridViewRow;
                 if (rowIndexOfItemUnderMouseToDrop > rowIndexFromMouseDown)
@@ -848,8 +858,11 @@ namespace CinemaManager
         {
             if (_connectionInfo != null)
             {
-                SizeF sf = e.Graphics.MeasureString(_connectionInfo, new Font("Arial", 72));
-                e.Graphics.DrawString(_connectionInfo, new Font("Arial", 72), Brushes.Red, (dataGridView1.Width - sf.Width) / 2, dataGridView1.Height / 2);
+                using (Font font = new Font("Arial", 72))
+                {
+                    SizeF sf = e.Graphics.MeasureString(_connectionInfo, font);
+                    e.Graphics.DrawString(_connectionInfo, font, Brushes.Red, (dataGridView1.Width - sf.Width) / 2, dataGridView1.Height / 2);
+                }
             }
 
             if (dragBoxFromMouseDown != Rectangle.Empty)
@@ -904,13 +917,14 @@ namespace CinemaManager
 
         private WebSocketConnection GetWebSocketConnection()
         {
+            TcpClient client = null;
             try
             {
                 if (_webSocketClient == null || _webSocketClient.Connected == false)
                 {
                     _logWebSocketError = true;
                     FileLogger.Info("WebSocket", "Connect to websocket server at " + _host);
-                    TcpClient client = new TcpClient();
+                    client = new TcpClient();
                     client.Client.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.SendTimeout, 1000);
                     client.Connect(_host, 80);
 
@@ -952,6 +966,10 @@ namespace CinemaManager
                 if (_webSocketClient != null)
                 {
                     _webSocketClient.Close();
+                }
+                if (client != null)
+                {
+                    client.Close();     // the new connection that failed
                 }
 
                 return null;
@@ -1037,31 +1055,34 @@ namespace CinemaManager
                         AddAuditorium(ji.SerialNumber, ji.HostName);
                     });
 
-                    int row = GetRowBySerialNumber(serialNumber);
-                    if (row != -1)
+                    this.Invoke((System.Windows.Forms.MethodInvoker)delegate
                     {
-                        dataGridView1.Rows[row].DefaultCellStyle = new DataGridViewCellStyle();
-                        dataGridView1.Rows[row].DefaultCellStyle.ForeColor = Color.Black;
-                        this.Invoke((System.Windows.Forms.MethodInvoker)delegate
+                        int row = GetRowBySerialNumber(serialNumber);
+                        if (row != -1)
                         {
+                            dataGridView1.Rows[row].DefaultCellStyle = new DataGridViewCellStyle();
+                            dataGridView1.Rows[row].DefaultCellStyle.ForeColor = Color.Black;
                             SetText("Connected", row, GetColumnByName("Status").Index);
-                        });
-                    }
+                        }
+                    });
                     SaveSettings();
                 }
                 else if (command.Equals("disconnected", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    int row = GetRowBySerialNumber(serialNumber);
-
-                    if (row != -1)
+                    this.Invoke((MethodInvoker)delegate
                     {
-                        dataGridView1.Rows[row].DefaultCellStyle = new DataGridViewCellStyle();
-                        dataGridView1.Rows[row].DefaultCellStyle.ForeColor = Color.LightGray;
-                        for(int i = 1; i < dataGridView1.Columns.Count; i++)
+                        int row = GetRowBySerialNumber(serialNumber);
+
+                        if (row != -1)
                         {
-                            dataGridView1.Rows[row].Cells[i].Value = "";
+                            dataGridView1.Rows[row].DefaultCellStyle = new DataGridViewCellStyle();
+                            dataGridView1.Rows[row].DefaultCellStyle.ForeColor = Color.LightGray;
+                            for(int i = 1; i < dataGridView1.Columns.Count; i++)
+                            {
+                                dataGridView1.Rows[row].Cells[i].Value = "";
+                            }
                         }
-                    }
+                    });
 
                     if (_jniorInfoBySerialNumber.ContainsKey(serialNumber))
                     {
@@ -1355,7 +1376,7 @@ namespace CinemaManager
                 {
                     try
                     {
-                        WebSocketConnection wsc = GetWebSocketConnection();
+                        WebSocketConnection wsc = _webSocketClient;     // no connect from the form's thread
                         wsc.sendFrame(wsc.BuildJson(item.ToString(), "get_commands", "").ToString());
                     }
                     catch (Exception ex)
@@ -1409,6 +1430,8 @@ namespace CinemaManager
             DataGridViewRow row = dataGridView1.Rows[e.RowIndex];
 
             ColumnInfo ci = (ColumnInfo)column.Tag;
+            if (!_jniorInfoBySerialNumber.ContainsKey(row.Tag.ToString()))
+                return;     // the device is disconnected
             JniorInfo ji = _jniorInfoBySerialNumber[row.Tag.ToString()];
             DialogResult result = MessageBox.Show(this, "Are you sure you want to execute the following macro?\r\n\r\n" + ci.MacroName, "Confirm macro execution", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 

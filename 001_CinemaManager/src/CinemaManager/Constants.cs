@@ -36,6 +36,7 @@ namespace CinemaManager
 
             if (!File.Exists(newFileName))
             {
+              Directory.CreateDirectory(Path.GetDirectoryName(newFileName));
               File.Move(file.FullName, newFileName);
             }
             else

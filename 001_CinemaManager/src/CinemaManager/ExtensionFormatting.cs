@@ -13,7 +13,11 @@ namespace CinemaManager
 
     protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
     {
-      e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(30, 30, 30)), e.CellBounds.Left, e.CellBounds.Top, 3, 3);
+      base.OnCellPainting(e);
+      e.Paint(e.ClipBounds, DataGridViewPaintParts.All);   // the cell first, then the mark over it
+      using (Brush brush = new SolidBrush(Color.FromArgb(30, 30, 30)))
+        e.Graphics.FillRectangle(brush, e.CellBounds.Left, e.CellBounds.Top, 3, 3);
+      e.Handled = true;
     }
   }
 }

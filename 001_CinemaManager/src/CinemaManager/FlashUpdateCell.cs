@@ -159,24 +159,27 @@ namespace CinemaManager
       {
 #region Paint Worker
 
-        Pen activePen = new Pen(Brushes.Black);
+        Pen activePen = Pens.Black;
 
-        Brush activeBrush = new SolidBrush((rowIndex % 2) == 0 ? this.DataGridView.DefaultCellStyle.BackColor : this.DataGridView.AlternatingRowsDefaultCellStyle.BackColor);
+        Color activeColor = (rowIndex % 2) == 0 ? this.DataGridView.DefaultCellStyle.BackColor : this.DataGridView.AlternatingRowsDefaultCellStyle.BackColor;
 
         if ((cellState & DataGridViewElementStates.Selected) != 0)
         {
-          activeBrush = new SolidBrush(SystemColors.Highlight);
+          activeColor = SystemColors.Highlight;
         }
 
         if (_backColor != null)
         {
-          activeBrush = new SolidBrush((Color)_backColor);
+          activeColor = (Color)_backColor;
         }
 
-        graphics.FillRectangle(activeBrush, cellBounds);
+        using (Brush activeBrush = new SolidBrush(activeColor))
+        {
+          graphics.FillRectangle(activeBrush, cellBounds);
+        }
 
         graphics.DrawLine(
-          new Pen((Brush)new SolidBrush(SystemColors.ControlDark)),
+          SystemPens.ControlDark,
           cellBounds.Right - 1,
           cellBounds.Top,
           cellBounds.Right - 1,
@@ -198,6 +201,7 @@ namespace CinemaManager
           _backColor == null && (cellState & DataGridViewElementStates.Selected) != 0 ? Brushes.White : (Brush)Brushes.Black,
           valueBox,
           format);
+        format.Dispose();
 
 #endregion Paint Worker
       }

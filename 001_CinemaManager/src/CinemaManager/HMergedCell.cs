@@ -32,13 +32,14 @@ namespace CinemaManager
           {
               int nOffset = this.ColumnIndex - m_nLeftColumn;
 
-              Pen WhitePen = new Pen(Brushes.Black);
+              Pen WhitePen = Pens.Black;
 
-              graphics.FillRectangle(new System.Drawing.SolidBrush((cellState & DataGridViewElementStates.Selected) != 0 ? SystemColors.Highlight : ColorTranslator.FromHtml("#404040")), cellBounds);
-              graphics.DrawLine(new Pen(new System.Drawing.SolidBrush(SystemColors.ControlDark)),
+              using (Brush brush = new System.Drawing.SolidBrush((cellState & DataGridViewElementStates.Selected) != 0 ? SystemColors.Highlight : ColorTranslator.FromHtml("#404040")))
+                  graphics.FillRectangle(brush, cellBounds);
+              graphics.DrawLine(SystemPens.ControlDark,
                   cellBounds.Left, cellBounds.Bottom - 1, cellBounds.Right, cellBounds.Bottom - 1);
               if (this.ColumnIndex == m_nRightColumn)
-                  graphics.DrawLine(new Pen(new System.Drawing.SolidBrush(SystemColors.ControlDark)),
+                  graphics.DrawLine(SystemPens.ControlDark,
                       cellBounds.Right - 1, cellBounds.Top, cellBounds.Right - 1, cellBounds.Bottom);
 
               RectangleF rc = RectangleF.Empty;
@@ -68,6 +69,7 @@ namespace CinemaManager
 
                   graphics.DrawString(cellText, this.DataGridView.DefaultCellStyle.Font, Brushes.White, rc, sf);
               }
+              sf.Dispose();
 
           }
           catch (Exception err)

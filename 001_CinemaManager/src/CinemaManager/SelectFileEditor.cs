@@ -41,6 +41,7 @@ namespace CinemaManager
           {
             string msg = String.Format("Exception: {0} \n\nStack: {1}", e.Message, e.StackTrace);
             FileLogger.Error(null, msg);
+            return value;   // the sound was not copied: keep the one set before
           }
 
 	        return Path.Combine(soundsDir, fileInfo.Name);

@@ -7,7 +7,7 @@ namespace FTP
     {
         private string m_parentDirectory = "";
         private string _name;
-        private int _size;
+        private long _size;
         private string _attributes;
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace FTP
         public void ParseFileString(string fileString)
         {
             Name = fileString.Substring(54);
-            Size = int.Parse(fileString.Substring(30, 10));
+            Size = long.Parse(fileString.Substring(30, 10));
             Attributes = fileString.Substring(0, 10);
         }
 
@@ -65,7 +65,7 @@ namespace FTP
         /// <summary>
         /// Size of this item
         /// </summary>
-        public int Size
+        public long Size
         {
             get { return _size; }
             set { _size = value; }

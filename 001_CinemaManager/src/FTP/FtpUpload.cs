@@ -112,7 +112,7 @@ namespace FTP
 
                 if (!m_complete) ReportInformation("Upload Failed, Retry!");
 
-            } while (!m_complete && n < 3);
+            } while (!m_complete && n < 3 && !CancellationPending);
         }
 
         private bool FtpPutFile(string _uri, string _LocalFile)
@@ -186,7 +186,7 @@ namespace FTP
                     }
                     else if (wex.Status == WebExceptionStatus.RequestCanceled)
                     {
-                        return true;
+                        return false;
                     }
                 }
 

@@ -9,10 +9,10 @@ namespace FTP
 {
     public class FtpDownload : FtpBase
     {
-        private int m_currentFilePos = 0;
+        private long m_currentFilePos = 0;
         private string m_tempFileName = null;
 
-        public int CurrentFilePos
+        public long CurrentFilePos
         {
             get { return m_currentFilePos; }
         }
@@ -70,7 +70,7 @@ namespace FTP
             catch (IOException e)
             {
                 Trace.WriteLine(ExceptionDetail.GetInfo(e), _ipAddress);
-                if (e.Message.Contains("because it is being used by another process"))
+                if ((e.HResult & 0xFFFF) == 32)   // ERROR_SHARING_VIOLATION, whatever the message's language
                 {
                     return true;
                 }
@@ -91,6 +91,7 @@ namespace FTP
                 try
                 {
                     DateTime t = DateTime.Now;
+                    bool saved = false;
                     while (DateTime.Now.Subtract(t).TotalSeconds < 10)
                     {
                         try
@@ -102,12 +103,13 @@ namespace FTP
                             }
 
                             File.Copy(m_tempFileName, newFileName, true);
+                            saved = true;
                             break;
                         }
                         catch (IOException e)
                         {
                             Trace.WriteLine(ExceptionDetail.GetInfo(e), _ipAddress);
-                            if (e.Message.Contains("because it is being used by another process"))
+                            if ((e.HResult & 0xFFFF) == 32)   // ERROR_SHARING_VIOLATION
                             {
                                 System.Threading.Thread.Sleep(1000);
                             }
@@ -119,7 +121,12 @@ namespace FTP
                         catch (Exception e)
                         {
                             Trace.WriteLine(ExceptionDetail.GetInfo(e), _ipAddress);
+                            throw e;
                         }
+                    }
+                    if (!saved)
+                    {
+                        throw new IOException("File still in use: " + newFileName);
                     }
 
                 }
@@ -184,9 +191,13 @@ namespace FTP
                 Trace.WriteLine("Temp File: " + m_tempFileName, _ipAddress);
 
                 m_complete = FtpGetFile(uri, m_tempFileName, m_ftpFileInfo.Size);
-                if (!m_complete) ReportInformation("Download Failed, Retry!");
+                if (!m_complete)
+                {
+                    ReportInformation("Download Failed, Retry!");
+                    File.Delete(m_tempFileName);
+                }
 
-            } while (!m_complete && attempts < 3);
+            } while (!m_complete && attempts < 3 && !CancellationPending);
 
             if (CancellationPending)
             {
@@ -195,7 +206,7 @@ namespace FTP
 
         }
 
-        private bool FtpGetFile(string _uri, string _LocalFile, int fileLength)
+        private bool FtpGetFile(string _uri, string _LocalFile, long fileLength)
         {
             bool success = false;
             try
@@ -223,7 +234,7 @@ namespace FTP
                             byte[] buffer = new byte[bufferSize];
 
 
-                            int length = 0;
+                            long length = 0;
                             int readsize = 0;
 
                             m_currentFilePos = 0;
@@ -270,7 +281,7 @@ namespace FTP
                     }
                     else if (wex.Status == WebExceptionStatus.RequestCanceled)
                     {
-                        return true;
+                        return false;
                     }
                 }
 

@@ -120,6 +120,7 @@ public class WebSocketConnection
         FileLogger.Debug(null, "SEND -->: " + message.Replace("\r\n", ""));
         try
         {
+            _writeBuffer = new byte[message.Length + 14];   // the longest header and mask, then the message
             int pos = 0;
             _writeBuffer[pos++] = 129;
             int len = message.Length;
@@ -132,6 +133,14 @@ public class WebSocketConnection
                 _writeBuffer[pos++] = 126;
                 _writeBuffer[pos++] = (byte)((len >> 8) & 255);
                 _writeBuffer[pos++] = (byte)(len & 255);
+            }
+            else
+            {
+                _writeBuffer[pos++] = 127;
+                for (int i = 7; i >= 0; i--)
+                {
+                    _writeBuffer[pos++] = (byte)(((long)len >> (8 * i)) & 255);
+                }
             }
             _writeBuffer[1] |= (byte)128;
 
@@ -177,7 +186,12 @@ public class WebSocketConnection
         FileLogger.Info("WebSocket", "len " + remaining);
         if (remaining == 126)
         {
-            remaining = IPAddress.NetworkToHostOrder(reader.ReadInt16());
+            remaining = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
+            FileLogger.Info("WebSocket", "len " + remaining);
+        }
+        else if (remaining == 127)
+        {
+            remaining = (int)IPAddress.NetworkToHostOrder(reader.ReadInt64());
             FileLogger.Info("WebSocket", "len " + remaining);
         }
         try
@@ -208,7 +222,7 @@ public class WebSocketConnection
                         "Upgrade: WebSocket\r\n" +
                         "Connection: Upgrade\r\n" +
                         "WebSocket-Origin: http://" + host + "\r\n" +
-                        "WebSocket-Location: ws://" + host.Substring(0, host.IndexOf(':')) + "\r\n" +
+                        "WebSocket-Location: ws://" + host.Split(':')[0] + "\r\n" +
                         "Sec-WebSocket-Accept: " + secWebSocketAccept + "\r\n" +
                         "Sec-WebSocket-Version: 8\r\n" +
                         "\r\n";
@@ -220,7 +234,7 @@ public class WebSocketConnection
     {
         FileLogger.Info("WebSocket", "get response headers");
         string input;
-        while ((input = _dis.ReadLine()) != null)
+        while ((input = readLine()) != null)
         {
             FileLogger.Info("WebSocket", "header line read: " + input);
             if (input.Equals(""))
@@ -237,6 +251,19 @@ public class WebSocketConnection
             _header.Add(key.Trim(), value.Trim());
         }
         return true;
+    }
+
+    // a header line, read byte by byte: a buffered reader would also take the frames that follow the headers
+    private string readLine()
+    {
+        StringBuilder line = new StringBuilder();
+        int b;
+        while ((b = _socket.GetStream().ReadByte()) != -1 && b != '\n')
+        {
+            if (b != '\r')
+                line.Append((char)b);
+        }
+        return (b == -1 && line.Length == 0) ? null : line.ToString();
     }
 
     public JObject BuildJson(string dest, string command, string value)
