@@ -98,6 +98,7 @@ public class MenuTests
     [Fact]
     public void SetHostSavesTheNewHostAndConnectsToIt()
     {
+        Assert.NotNull(App.Home);   // App sets the Host setting first
         Registry.SetValue(MainDlg.CINEMA_MANAGER_KEY, "Host", "127.1");   // this machine, spelt otherwise
         try
         {
@@ -107,12 +108,14 @@ public class MenuTests
                 IAsyncResult set = app.Menu("Tools", "Options", "Set Cinema Manager Host");
                 TextBox text = App.Controls(app.Dialog<Form>(f => f.Text == "Enter IP Address")).OfType<TextBox>().Single();
                 Assert.Equal("127.1", app.Ui(() => text.Text));
+                // the connection made to 127.1 is dropped, its address being spelt otherwise: the next one is made 10 s later
+                App.Until(() => app.Field<string>("_connectionInfo") == "Connection Lost");
                 app.Ui(() => text.Text = "127.0.0.1");
                 app.Answer("Enter IP Address", "OK");
                 app.Dlg.EndInvoke(set);
                 Assert.Equal("127.0.0.1", Registry.GetValue(MainDlg.CINEMA_MANAGER_KEY, "Host", null));
+                App.Until(() => app.Field<string>("_connectionInfo") == null && app.Status == "Connected");
                 host.Received("get_clients");
-                Assert.Equal("Connected", app.Status);
             }
         }
         finally
