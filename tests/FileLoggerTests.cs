@@ -37,6 +37,7 @@ public class FileLoggerTests
     {
         string bin = Path.GetDirectoryName(typeof(AppConfig).Assembly.Location);
         string folder = Directory.CreateDirectory(Path.Combine(App.Home, "sized")).FullName, logs = Path.Combine(folder, "Logs");
+        string log = Path.Combine(logs, "EventManager.log");
         foreach (string file in new[] { "EventManager.exe", "FileLogger.dll", "Newtonsoft.Json.dll" })
             File.Copy(Path.Combine(bin, file), Path.Combine(folder, file), true);
         File.WriteAllText(Path.Combine(folder, "eventmanager.config"), File.ReadAllText(Path.Combine(bin, "eventmanager.config"))
@@ -45,7 +46,7 @@ public class FileLoggerTests
         {
             try
             {
-                App.Until(() => File.Exists(Path.Combine(logs, "EventManager.log")) && File.ReadAllText(Path.Combine(logs, "EventManager.log")).Contains("Starting Event Manager"));
+                App.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("Starting Event Manager"));
             }
             finally
             {

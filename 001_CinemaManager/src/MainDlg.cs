@@ -340,9 +340,12 @@ namespace CinemaManager
                 }
                 columnIndex = miscellaneousColumn.Index;
                 dataGridView1.Columns.Insert(columnIndex, newColumn);
-                for (int row = 2; row < dataGridView1.Rows.Count && newColumn is DataGridViewButtonColumn; row++)
+                if (newColumn is DataGridViewButtonColumn)
                 {
-                    SetText(columnInfo.MacroName, row, columnIndex);    // the devices' buttons, as AddAuditorium labels them
+                    for (int row = 2; row < dataGridView1.Rows.Count; row++)
+                    {
+                        SetText(columnInfo.MacroName, row, columnIndex);    // the devices' buttons, as AddAuditorium labels them
+                    }
                 }
             }
             else
@@ -1053,10 +1056,7 @@ namespace CinemaManager
                     this.Invoke((MethodInvoker)delegate
                     {
                         AddAuditorium(ji.SerialNumber, ji.HostName);
-                    });
 
-                    this.Invoke((System.Windows.Forms.MethodInvoker)delegate
-                    {
                         int row = GetRowBySerialNumber(serialNumber);
                         if (row != -1)
                         {

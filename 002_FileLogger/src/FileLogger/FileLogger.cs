@@ -57,13 +57,10 @@ public class FileLogger
 
             if (size != null) FILE_SIZE = int.Parse(size) * 1024;
 
-            APP_NAME = "EventManager";
-
             if (Assembly.GetEntryAssembly() != null)
             {
                 APP_NAME = Assembly.GetEntryAssembly().GetName().Name;
             }
-
         }
         catch (Exception)
         {
