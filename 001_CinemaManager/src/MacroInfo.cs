@@ -38,8 +38,8 @@ namespace CinemaManager
             }
             catch (Exception ex)
             {
-                 string e = string.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                 FileLogger.Error ( null, e );
+                 string message = string.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                 FileLogger.Error ( null, message );
             }
            
             return mi;

@@ -85,8 +85,8 @@ namespace CinemaManager
                                         break;
                                     case LOAD_STATE.LoadColumn:
                                         {
-                                            ColumnInfo culumn = ColumnInfo.ParseJson(line);
-                                            AddColumn(culumn, culumn.HeaderText);
+                                            ColumnInfo column = ColumnInfo.ParseJson(line);
+                                            AddColumn(column, column.HeaderText);
                                         }
                                         break;
                                     case LOAD_STATE.LoadMacro:
@@ -132,13 +132,13 @@ namespace CinemaManager
                             }
                         }
                         sw.WriteLine("## Columns ##");
-                        foreach (ColumnInfo culumn in _columns)
+                        foreach (ColumnInfo column in _columns)
                         {
-                            if( culumn.HeaderText.Equals("miscellaneous", StringComparison.CurrentCultureIgnoreCase))
+                            if( column.HeaderText.Equals("miscellaneous", StringComparison.CurrentCultureIgnoreCase))
                                 continue;       // Don't save the miscellaneous column
 
-                            jaColumns.Add(culumn.GetJson());
-                            sw.WriteLine(culumn.GetJson().ToString(Formatting.None));
+                            jaColumns.Add(column.GetJson());
+                            sw.WriteLine(column.GetJson().ToString(Formatting.None));
                         }
                         sw.WriteLine("## Macros ##");
                         foreach (KeyValuePair<String, MacroInfo> kvp in _macros)
@@ -283,10 +283,10 @@ namespace CinemaManager
             Version ver = Assembly.GetEntryAssembly().GetName().Version;
             this.toolStripVersion.Text = "Version: " + ver.ToString();
 
-            String temp = (String)Registry.GetValue(MainDlg.CINEMA_MANAGER_KEY, "Host", "10.0.0.61");
-            if (temp != null)
+            String host = (String)Registry.GetValue(MainDlg.CINEMA_MANAGER_KEY, "Host", "10.0.0.61");
+            if (host != null)
             {
-                _host = temp;
+                _host = host;
             }
 
             BuildGrid();
@@ -708,8 +708,8 @@ namespace CinemaManager
                                     }
                                     catch (Exception ex)
                                     {
-                                        String temp5 = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                                        FileLogger.Error(null, temp5);
+                                        String message = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                                        FileLogger.Error(null, message);
                                     }
                                 }
                             }
@@ -742,10 +742,10 @@ namespace CinemaManager
                 int pos = richTextBox1.GetFirstCharIndexFromLine(2);
                 if (richTextBox1.Text.Length > pos)
                 {
-                    String temp = richTextBox1.Text.Substring(pos, richTextBox1.Text.IndexOf(": ") - pos);
+                    String lastTimeText = richTextBox1.Text.Substring(pos, richTextBox1.Text.IndexOf(": ") - pos);
                     try
                     {
-                        DateTime lastTime = DateTime.Parse(temp, System.Threading.Thread.CurrentThread.CurrentCulture);
+                        DateTime lastTime = DateTime.Parse(lastTimeText, System.Threading.Thread.CurrentThread.CurrentCulture);
                         if (datetime.Subtract(lastTime).TotalMinutes >= 5)
                         {
                             richTextBox1.Select(pos, 0);
@@ -754,8 +754,8 @@ namespace CinemaManager
                     }
                     catch (Exception ex)
                     {
-                        String temp5 = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                        FileLogger.Error(null, temp5);
+                        String message = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                        FileLogger.Error(null, message);
                     }
                 }
 
@@ -961,8 +961,8 @@ namespace CinemaManager
             {
                 if (_logWebSocketError)
                 {
-                    String temp = String.Format("Exception: {0} \n\nStack: {1}", e.Message, e.StackTrace);
-                    FileLogger.Error("WebSocket", temp);
+                    String message = String.Format("Exception: {0} \n\nStack: {1}", e.Message, e.StackTrace);
+                    FileLogger.Error("WebSocket", message);
                     _logWebSocketError = false;
                 }
 
@@ -1192,35 +1192,35 @@ namespace CinemaManager
                                 }
                                 catch (Exception ex)
                                 {
-                                    String temp5 = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                                    FileLogger.Error(null, temp5);
+                                    String message = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                                    FileLogger.Error(null, message);
                                 }
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        String temp5 = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                        FileLogger.Error(null, temp5);
+                        String message = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                        FileLogger.Error(null, message);
                     }
                 }
             }
             catch (Exception ex)
             {
-                String temp5 = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
-                FileLogger.Error(null, temp5);
+                String message = String.Format("Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+                FileLogger.Error(null, message);
                 throw ex;
             }
         }
 
         private void setCinemaManagerHostToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            String temp = _host;
-            DialogResult dr = InputBox("Enter IP Address", "Enter IP Address of the Host JNIOR 410", ref temp);
+            String host = _host;
+            DialogResult dr = InputBox("Enter IP Address", "Enter IP Address of the Host JNIOR 410", ref host);
 
             if (dr == DialogResult.OK)
             {
-                _host = temp;
+                _host = host;
                 Registry.SetValue(MainDlg.CINEMA_MANAGER_KEY, "Host", _host);
             }
         }
@@ -1305,8 +1305,8 @@ namespace CinemaManager
                 }
                 catch (Exception e)
                 {
-                    String temp = String.Format("Exception: {0} \n\nStack: {1}", e.Message, e.StackTrace);
-                    FileLogger.Error(null, temp);
+                    String message = String.Format("Exception: {0} \n\nStack: {1}", e.Message, e.StackTrace);
+                    FileLogger.Error(null, message);
                 }
 
                 ConnectedToWebSocketServer(false);

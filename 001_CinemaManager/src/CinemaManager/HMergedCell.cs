@@ -74,8 +74,8 @@ namespace CinemaManager
           }
           catch (Exception err)
           {
-              string e = string.Format("Exception: {0} \n\nStack: {1}", err.Message, err.StackTrace);
-              FileLogger.Error(null, e);
+              string message = string.Format("Exception: {0} \n\nStack: {1}", err.Message, err.StackTrace);
+              FileLogger.Error(null, message);
           }
       }
    }

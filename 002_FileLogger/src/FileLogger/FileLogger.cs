@@ -73,9 +73,9 @@ public class FileLogger
     {
         Exception ex = (Exception) args.ExceptionObject;
 
-        string e = string.Format("Uncaught Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
+        string message = string.Format("Uncaught Exception: {0} \n\nStack: {1}", ex.Message, ex.StackTrace);
 
-        EventViewer.Log(e, EventLogEntryType.Error);
+        EventViewer.Log(message, EventLogEntryType.Error);
     }
 
     public static void Debug(string filename, string text)
