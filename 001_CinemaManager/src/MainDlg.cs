@@ -231,7 +231,6 @@ namespace CinemaManager
                         if (dgvColumn.GetType() == typeof(DataGridViewButtonColumn))
                         {
                             ColumnInfo ci = _columns[dgvColumn.Index - 1];  // -1 because the 0th column is the Auditorium name
-                            DataGridViewButtonColumn dgvButtonColumn = (DataGridViewButtonColumn)dgvColumn;
 
                             SetText(ci.MacroName, row, dgvColumn.Index);
                         }
@@ -245,7 +244,6 @@ namespace CinemaManager
                         if (dgvColumn.GetType() == typeof(DataGridViewButtonColumn))
                         {
                             ColumnInfo ci = _columns[dgvColumn.Index - 1];  // -1 because the 0th column is the Auditorium name
-                            DataGridViewButtonColumn dgvButtonColumn = (DataGridViewButtonColumn)dgvColumn;
 
                             SetText(ci.MacroName, row, dgvColumn.Index);
                         }
@@ -635,7 +633,7 @@ namespace CinemaManager
             if (result == DialogResult.Yes)
             {
                 JniorInfo ji = (JniorInfo)tsmi.Tag;
-                String to = ji.SerialNumber.ToString();
+                String to = ji.SerialNumber;
                 _webSocketClient.sendFrame(_webSocketClient.BuildJson(to, "run_macro", tsmi.Text).ToString());
             }
         }
@@ -773,7 +771,7 @@ namespace CinemaManager
                     !dragBoxFromMouseDown.Contains(e.X, e.Y))
                 {
                     // Proceed with the drag and drop, passing in the row.
-                    DragDropEffects dropEffect = dataGridView1.DoDragDrop(
+                    dataGridView1.DoDragDrop(
                           dataGridView1.Rows[rowIndexFromMouseDown],
                           DragDropEffects.Move);
                 }
@@ -788,8 +786,6 @@ namespace CinemaManager
                 rowIndexFromMouseDown = dataGridView1.HitTest(e.X, e.Y).RowIndex;
                 if (rowIndexFromMouseDown != -1)
                 {
-                    Size dragSize = SystemInformation.DragSize;
-
                     // The drag starts once the mouse leaves the row it went down on.
                     dragBoxFromMouseDown = dataGridView1.GetRowDisplayRectangle(rowIndexFromMouseDown, true);
                 }
@@ -901,15 +897,13 @@ namespace CinemaManager
             dlgFilterMacros dlg = new dlgFilterMacros();
             foreach (MacroInfo mi in macroInfo)
             {
-                var item = mi;
-                dlg.AddItem(item, item.Visible);
+                dlg.AddItem(mi, mi.Visible);
             }
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {
                 _macros = new Dictionary<string, MacroInfo>();
-                foreach (var item in dlg.GetItems())
+                foreach (MacroInfo mi in dlg.GetItems())
                 {
-                    MacroInfo mi = (MacroInfo)item;
                     Console.WriteLine("Adding " + mi.MacroName);
                     mi.Visible = mi.Checked;
                     _macros.Add(mi.MacroName, mi);
@@ -1326,10 +1320,9 @@ namespace CinemaManager
             List<ColumnInfo> columns = new List<ColumnInfo>();
             foreach( ColumnInfo ci in _columns)
             {
-                var item = ci;
-                if (!item.HeaderText.Equals("miscellaneous", StringComparison.CurrentCultureIgnoreCase))
+                if (!ci.HeaderText.Equals("miscellaneous", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    columns.Add(item);
+                    columns.Add(ci);
                 }
             }
             dlg.Columns = columns;
@@ -1343,9 +1336,8 @@ namespace CinemaManager
                 }
 
                 _columns = new List<ColumnInfo>();
-                foreach( var item in dlg.Columns )
+                foreach( ColumnInfo ci in dlg.Columns )
                 {
-                    ColumnInfo ci = (ColumnInfo)item;
                     AddColumn(ci, ci.HeaderText);
                 }
 
@@ -1377,7 +1369,7 @@ namespace CinemaManager
                     try
                     {
                         WebSocketConnection wsc = _webSocketClient;     // no connect from the form's thread
-                        wsc.sendFrame(wsc.BuildJson(item.ToString(), "get_commands", "").ToString());
+                        wsc.sendFrame(wsc.BuildJson(item, "get_commands", "").ToString());
                     }
                     catch (Exception ex)
                     {
@@ -1437,7 +1429,7 @@ namespace CinemaManager
 
             if (result == DialogResult.Yes)
             {
-                String to = ji.SerialNumber.ToString();
+                String to = ji.SerialNumber;
                 _webSocketClient.sendFrame(_webSocketClient.BuildJson(to, "run_macro", ci.MacroName).ToString());
             }
         }

@@ -159,8 +159,6 @@ namespace CinemaManager
       {
 #region Paint Worker
 
-        Pen activePen = Pens.Black;
-
         Color activeColor = (rowIndex % 2) == 0 ? this.DataGridView.DefaultCellStyle.BackColor : this.DataGridView.AlternatingRowsDefaultCellStyle.BackColor;
 
         if ((cellState & DataGridViewElementStates.Selected) != 0)
@@ -193,12 +191,12 @@ namespace CinemaManager
 
         string _flashText = Value.ToString();
 
-        valueBox = new RectangleF((float)cellBounds.Left, (float)cellBounds.Top, (float)cellBounds.Width, (float)cellBounds.Height);
+        valueBox = new RectangleF(cellBounds.Left, cellBounds.Top, cellBounds.Width, cellBounds.Height);
 
         graphics.DrawString(
           _flashText,
           this.DataGridView.DefaultCellStyle.Font,
-          _backColor == null && (cellState & DataGridViewElementStates.Selected) != 0 ? Brushes.White : (Brush)Brushes.Black,
+          _backColor == null && (cellState & DataGridViewElementStates.Selected) != 0 ? Brushes.White : Brushes.Black,
           valueBox,
           format);
         format.Dispose();

@@ -30,10 +30,6 @@ namespace CinemaManager
 	  {
           try
           {
-              int nOffset = this.ColumnIndex - m_nLeftColumn;
-
-              Pen WhitePen = Pens.Black;
-
               using (Brush brush = new System.Drawing.SolidBrush((cellState & DataGridViewElementStates.Selected) != 0 ? SystemColors.Highlight : ColorTranslator.FromHtml("#404040")))
                   graphics.FillRectangle(brush, cellBounds);
               graphics.DrawLine(SystemPens.ControlDark,

@@ -230,8 +230,7 @@ namespace FTP
 
                             ReportProgress(0, "Retrieving File Contents");
 
-                            int bufferSize = BUFFER_SIZE;
-                            byte[] buffer = new byte[bufferSize];
+                            byte[] buffer = new byte[BUFFER_SIZE];
 
 
                             long length = 0;
@@ -242,13 +241,13 @@ namespace FTP
 
                             do
                             {
-                                readsize = responseStream.Read(buffer, 0, bufferSize);
+                                readsize = responseStream.Read(buffer, 0, BUFFER_SIZE);
                                 fileStream.Write(buffer, 0, readsize);
                                 length += readsize;
                                 m_currentFilePos += readsize;
                                 if (fileLength > 0)
                                 {
-                                    _percentComplete = (int)((long)m_currentFilePos * 100 / fileLength);
+                                    _percentComplete = (int)(m_currentFilePos * 100 / fileLength);
                                 }
                                 ReportProgress(_percentComplete, string.Format("Retrieving File Contents ({0:0,0}) bytes", length));
                             } while (readsize != 0);

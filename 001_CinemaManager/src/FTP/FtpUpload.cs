@@ -148,7 +148,7 @@ namespace FTP
                             addVal += contentLen;
                             if (numBytes > 0)
                             {
-                                _percentComplete = (int)(((double)addVal * 100) / (double)numBytes);
+                                _percentComplete = (int)(((double)addVal * 100) / numBytes);
                             }
                             ReportProgress(_percentComplete, string.Format("Sending File Contents ({0:0,0} / {1:0,0}) bytes", addVal, numBytes));
                         }

@@ -212,8 +212,6 @@ public class FileLogger
                 if (filename.StartsWith(APP_NAME)) location = Path.Combine(location, filename + ".log");
                 else location = Path.Combine(location, APP_NAME + "_" + filename + ".log");
 
-                FileInfo file = new FileInfo(location);
-
                 if (!_fileNames.Contains(location))
                 {
                     _fileNames.Add(location);
@@ -257,8 +255,6 @@ public class FileLogger
             {
                 if (_logger.Count > 0)
                 {
-                    DateTime now = DateTime.Now;
-
                     while (_logger.Count > 0)
                     {
                         lock (_logger)
